@@ -3,14 +3,11 @@ using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Diagnostics;
+using System.Net;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Info;
 using Microsoft.Phone.Shell;
-using System.Runtime.InteropServices.WindowsRuntime;
 using FusionComponent;
 
 namespace AmazingAlex

@@ -5,11 +5,8 @@ using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Windows.Foundation;
-using Microsoft.Phone.Info;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
-using Windows.Foundation.Metadata;
-using Windows.ApplicationModel;
 using FusionComponent;
 using Microsoft.Phone.Tasks;
 
