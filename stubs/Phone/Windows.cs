@@ -357,7 +357,7 @@ namespace System.Windows.Threading
 
 		public void Start()
 		{
-			due = Environment.TickCount64 + (Int64)Interval.TotalMilliseconds;
+			Schedule();
 			if (!Dispatcher.UI.Timers.Contains(this))
 				Dispatcher.UI.Timers.Add(this);
 		}
@@ -368,9 +368,11 @@ namespace System.Windows.Threading
 		{
 			if (Environment.TickCount64 < due)
 				return;
-			due = Environment.TickCount64 + (Int64)Interval.TotalMilliseconds;
+			Schedule();
 			Dispatcher.UI.BeginInvoke(() => Tick?.Invoke(this, EventArgs.Empty));
 		}
+
+		void Schedule() => due = Environment.TickCount64 + (Int64)Interval.TotalMilliseconds;
 	}
 }
 
