@@ -26,9 +26,9 @@ namespace AmazingAlex
 		{
 			frameworkDispatcherTimer = new DispatcherTimer();
 
-			// This works out to one second; FrameworkDispatcher.Update is what lets XNA classes
+			// One frame at 30 frames a second; FrameworkDispatcher.Update is what lets XNA classes
 			// such as MediaPlayer run, so a longer interval delays their events.
-			frameworkDispatcherTimer.Interval = TimeSpan.FromSeconds((double)1 / (double)1);
+			frameworkDispatcherTimer.Interval = TimeSpan.FromSeconds((double)1 / (double)30);
 
 			frameworkDispatcherTimer.Tick += frameworkDispatcherTimer_Tick;
             
