@@ -48,7 +48,7 @@ namespace AmazingAlex
 				fusionMain.m_TextInputContent = "";
 
 				// Set scale factor
-				fusionMain.ScaleFactor = (Single)Application.Current.Host.Content.ScaleFactor;
+				fusionMain.ScaleFactor = Application.Current.Host.Content.ScaleFactor;
 
 				// Set orientation and handler
 				MainPage_OrientationChanged(null, new OrientationChangedEventArgs(base.Orientation));

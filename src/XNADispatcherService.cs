@@ -28,7 +28,7 @@ namespace AmazingAlex
 
 			// One frame at 30 frames a second; FrameworkDispatcher.Update is what lets XNA classes
 			// such as MediaPlayer run, so a longer interval delays their events.
-			frameworkDispatcherTimer.Interval = TimeSpan.FromSeconds((double)1 / (double)30);
+			frameworkDispatcherTimer.Interval = TimeSpan.FromSeconds(1.0 / 30);
 
 			frameworkDispatcherTimer.Tick += frameworkDispatcherTimer_Tick;
             
