@@ -15,8 +15,8 @@ namespace AmazingAlex
 	public partial class App : Application
 	{
 		/// <summary>
-		/// Set true by Launching and Activated, false by Deactivated and Closing; nothing shown
-		/// here reads it.
+		/// Set true by Launching and Activated, false by Deactivated and Closing; nothing in the app
+		/// reads it.
 		/// </summary>
 		public Boolean m_activated;
 		/// <summary>
